@@ -215,9 +215,8 @@ namespace ExportXML
             }
             catch (Exception ex)
             {
-                // The error text goes in MssgGral, while the ERROR case in the handler reads
-                // MssgError.
-                callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "ERROR", MssgGral = ex.Message });
+                // The error text goes in MssgError, which the ERROR case in the handler reads.
+                callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "ERROR", MssgError = ex.Message });
             }
             finally
             {

@@ -1,0 +1,31 @@
+namespace ExportXML.Properties
+{
+    /// <summary>
+    /// A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+    internal class Resources
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        /// <summary>
+        /// Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        internal static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new global::System.Resources.ResourceManager("ExportXML.Properties.Resources", typeof(Resources).Assembly);
+                return resourceMan;
+            }
+        }
+
+        /// <summary>
+        /// Looks up a localized string similar to ExportXML.
+        /// </summary>
+        internal static string ProgramName
+        {
+            get { return ResourceManager.GetString("ProgramName"); }
+        }
+    }
+}
