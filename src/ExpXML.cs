@@ -203,9 +203,10 @@ namespace ExportXML
 
                     }
 
-                    // Reads the first row's uuidsat, so a num_doc whose second query returns no
-                    // rows throws here and ends the whole export through the ERROR path.
-                    callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "PROGRAMMESSAGE", MssgGral = "Espere...", MssgDet = "\n Exportando " + dtFolios.Rows[0]["uuidsat"].ToString() + " " });
+                    // Logs the first row's uuidsat; a num_doc whose second query returns no rows
+                    // is skipped.
+                    if (dtFolios.Rows.Count > 0)
+                        callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "PROGRAMMESSAGE", MssgGral = "Espere...", MssgDet = "\n Exportando " + dtFolios.Rows[0]["uuidsat"].ToString() + " " });
 
                 }
 

@@ -57,23 +57,23 @@ namespace ExportXML
                         else
                         {
                             MessageBox.Show("El usuario especificado no existe, favor de verificar los datos.");
-                            // Exit code 0 is used both for an unknown user and for a failed
-                            // connection, so callers cannot tell these from a normal exit by the
-                            // code.
-                            Environment.Exit(0);
+                            // Exit code 1, as for a failed connection, tells callers the start
+                            // did not succeed.
+                            Environment.Exit(1);
                         }
                     }
                 }
                 else
                 {
                     MessageBox.Show(string.Format("No fue posible conectarse con los datos de conexion: {0}", GLOBAL.CONFIG.ProjectName));
-                    Environment.Exit(0);
+                    Environment.Exit(1);
                 }
             }
             catch (Exception ex)
             {
-                // A failure here is only shown; Main still opens the form afterwards.
+                // A failure here is shown, then the program exits before Main opens the form.
                 MessageBox.Show(string.Format("{0} ::: {1}", ex.TargetSite.Name, ex.Message));
+                Environment.Exit(1);
             }
         }
 
