@@ -43,7 +43,7 @@ namespace ExportXML
                 buscarToolStripMenuItem.Enabled = false;
                 // Only rows with xmlsat set are counted; the export reads each num_doc again, so
                 // rows sharing a num_doc are fetched and written more than once.
-                dtComprobantes = SqlHelper.ExecuteDatatable($@"select num_doc from tempGMSAT where xmlsat is not null  ", GLOBAL.CONFIG.SystemConnectionString);
+                dtComprobantes = SqlHelper.ExecuteDatatable(@"select num_doc from tempGMSAT where xmlsat is not null  ", GLOBAL.CONFIG.SystemConnectionString);
                 if (dtComprobantes.Rows.Count > 0)
                 {
                     comp = dtComprobantes.Rows.Count;
@@ -84,7 +84,7 @@ namespace ExportXML
                     // Exportacion runs on a worker thread; its status reaches the form only
                     // through callBack, and any exception is turned into an ERROR event rather
                     // than reaching the catch below.
-                    await Task.Factory .StartNew(() => Exportacion(dtComprobantes));
+                    await Task.Factory.StartNew(() => Exportacion(dtComprobantes));
 
                     
                 }
@@ -167,7 +167,7 @@ namespace ExportXML
                     }
                     // The denominator is comp, set by the last search, so it matches the number of
                     // rows in dt only while the same table is being exported.
-                    callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "PROGRESS", IntValue = 100, MssgGral = string.Format("Espere..."), MssgDet = string.Format("Exportando {0} de {1}.", i, comp) });
+                    callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "PROGRESS", IntValue = 100, MssgGral = "Espere...", MssgDet = string.Format("Exportando {0} de {1}.", i, comp) });
 
                     foreach (DataRow drr in dtFolios.Rows)
                     {
