@@ -154,12 +154,11 @@ namespace ExportXML
                 // Every run ends with HIDESPLASH from the finally block, whether it reaches
                 // FINISHED or ERROR.
                 callBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWSPLASH" });
-                DataTable dtFolios = null;
                 int i = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
                     i++;
-                    dtFolios = new DataTable();
+                    DataTable dtFolios = new DataTable();
                     using (SqlDataAdapter da = new SqlDataAdapter(@"select uuidsat, xmlsat from tempGMSAT where num_doc=@num_doc ", GLOBAL.CONFIG.SystemConnectionString))
                     {
                         da.SelectCommand.Parameters.AddWithValue("@num_doc", dr["num_doc"]);
@@ -171,15 +170,12 @@ namespace ExportXML
 
                     foreach (DataRow drr in dtFolios.Rows)
                     {
-                        string xml = "";
-
                         // Rows whose xmlsat is null or blank are skipped, so a num_doc can produce
                         // fewer files than rows.
                         if (!string.IsNullOrWhiteSpace(drr["xmlsat"].ToString()))
                         {
                             string dirpath = Path.Combine(filePath, "XMLs");
-                            xml = drr["xmlsat"].ToString(); 
-                            StreamWriter sw;
+                            string xml = drr["xmlsat"].ToString(); 
 
                             if (!Directory.Exists(dirpath))
                             {
@@ -195,7 +191,7 @@ namespace ExportXML
                             // Each file is named after uuidsat in a fixed XMLs subfolder, so a
                             // repeated uuidsat or a second run into the same folder overwrites the
                             // earlier file.
-                            sw = new StreamWriter(Path.Combine(dirpath, string.Format("{0}.xml", drr["uuidsat"].ToString())));
+                            StreamWriter sw = new StreamWriter(Path.Combine(dirpath, string.Format("{0}.xml", drr["uuidsat"].ToString())));
                             sw.Write(xml);
                             sw.Close();
                         }
